@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using Microsoft.TeamFoundation.WorkItemTracking.Client;
 using Microsoft.TeamFoundation.Client;
 using Microsoft.TeamFoundation.VersionControl.Client;
 using System.IO;
@@ -99,6 +98,7 @@ namespace TelnoRex
                         }
                     }
                 }
+                sr.Close();
             }
             catch (Exception ex)
             { 
