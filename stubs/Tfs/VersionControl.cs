@@ -229,9 +229,10 @@ namespace Microsoft.TeamFoundation.VersionControl.Client
             {
                 entries.Add(diskPath);
             }
-            if (Directory.Exists(diskPath))
+            if (Directory.Exists(diskPath) && (recursion != RecursionType.None))
             {
-                entries.AddRange(Directory.GetFileSystemEntries(diskPath, "*", SearchOption.AllDirectories).Where(entry => entry != state.StateFile));
+                SearchOption depth = recursion == RecursionType.Full ? SearchOption.AllDirectories : SearchOption.TopDirectoryOnly;
+                entries.AddRange(Directory.GetFileSystemEntries(diskPath, "*", depth).Where(entry => entry != state.StateFile));
             }
             return new ItemSet
             {
@@ -240,7 +241,7 @@ namespace Microsoft.TeamFoundation.VersionControl.Client
                     ServerItem = ("$/" + entry.Substring(folder.Length).TrimStart(Path.DirectorySeparatorChar)).Replace(Path.DirectorySeparatorChar, '/'),
                     ItemType = File.Exists(entry) ? ItemType.File : ItemType.Folder,
                     HashValue = File.Exists(entry) ? MD5.Create().ComputeHash(File.ReadAllBytes(entry)) : new byte[0]
-                }).Where(item => Matches(item.ServerItem, serverPath, recursion)).OrderBy(item => item.ServerItem, StringComparer.OrdinalIgnoreCase).ToArray()
+                }).OrderBy(item => item.ServerItem, StringComparer.OrdinalIgnoreCase).ToArray()
             };
         }
 
