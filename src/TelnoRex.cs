@@ -222,12 +222,12 @@ namespace TelnoRex
                 tfsRegPrjCollection = Microsoft.TeamFoundation.Client.RegisteredTfsConnections.GetProjectCollections();
                 for (int i = 0; i < tfsRegPrjCollection.Length; i++)
                 {
-                    Microsoft.TeamFoundation.Client.TfsTeamProjectCollection prjServerCollection = Microsoft.TeamFoundation.Client.TfsTeamProjectCollectionFactory.GetTeamProjectCollection(tfsRegPrjCollection[i]);
-                    prjServerCollection.EnsureAuthenticated();
-                    Microsoft.TeamFoundation.VersionControl.Client.VersionControlServer vcServer = prjServerCollection.GetService<Microsoft.TeamFoundation.VersionControl.Client.VersionControlServer>();
-                    Microsoft.TeamFoundation.VersionControl.Client.Workstation.Current.EnsureUpdateWorkspaceInfoCache(vcServer, vcServer.AuthenticatedUser);
                     try
                     {
+                        Microsoft.TeamFoundation.Client.TfsTeamProjectCollection prjServerCollection = Microsoft.TeamFoundation.Client.TfsTeamProjectCollectionFactory.GetTeamProjectCollection(tfsRegPrjCollection[i]);
+                        prjServerCollection.EnsureAuthenticated();
+                        Microsoft.TeamFoundation.VersionControl.Client.VersionControlServer vcServer = prjServerCollection.GetService<Microsoft.TeamFoundation.VersionControl.Client.VersionControlServer>();
+                        Microsoft.TeamFoundation.VersionControl.Client.Workstation.Current.EnsureUpdateWorkspaceInfoCache(vcServer, vcServer.AuthenticatedUser);
                         rt = vcServer.ServerItemExists(sIaPrjFile, ItemType.Any);
                         if (rt == false)
                         {

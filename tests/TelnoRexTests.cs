@@ -81,9 +81,11 @@ public class TelnoRexTests
         using (Sandbox holding = new Sandbox())
         {
             holding.Added();
-            Environment.SetEnvironmentVariable("TFS_COLLECTIONS", empty.Uri + ";" + holding.Uri);
+            Environment.SetEnvironmentVariable("TFS_COLLECTIONS", empty.Uri + "Missing;" + empty.Uri + ";" + holding.Uri);
             TfsServer server = new TfsServer();
-            Assert.True(server.TryConnectToProjectCollection(holding.ProjectFile));
+            bool rt = false;
+            Assert.Empty(Sandbox.Boxes(() => rt = server.TryConnectToProjectCollection(holding.ProjectFile)));
+            Assert.True(rt);
             Assert.Equal(new Uri(holding.Uri), server.GetSelectedTeamProjectCollection());
         }
     }
