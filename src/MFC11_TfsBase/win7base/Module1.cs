@@ -1461,7 +1461,7 @@ partial class Module1
                         }
                         catch (OutOfMemoryException)
                         {
-                            newList = Marshal.ReAllocHGlobal(new IntPtr((void*)listBegin), new IntPtr((int)(*__pexit_list_size * 4 + 8)));
+                            newList = Marshal.ReAllocHGlobal(new IntPtr((void*)listBegin), new IntPtr((int)(*__pexit_list_size * 4 + 16)));
                             listEnd = (delegate*<void>*)((nint)newList.ToPointer() - (nint)listBegin + (nint)listEnd);
                             listBegin = (delegate*<void>*)newList.ToPointer();
                             *__pexit_list_size = *__pexit_list_size + 4;
