@@ -1,4 +1,4 @@
-using b;
+using Native;
 using Microsoft.TeamFoundation.VersionControl.Client;
 using TelnoRex;
 using Xunit;

@@ -2,7 +2,7 @@
 // They live in MFC 11, ATL and Windows, which do not run here; as a decompiler shows a
 // native C++ class, each is an empty struct, so the managed code compiles up to the native calls.
 
-namespace b
+namespace Native
 {
     public struct CWnd { }
     public struct CDialog { }

@@ -17,7 +17,7 @@ using System.Security.Policy;
 using System.Threading;
 
 using Microsoft.TeamFoundation.VersionControl.Client;
-using b;
+using Native;
 
 partial class Module1
 {

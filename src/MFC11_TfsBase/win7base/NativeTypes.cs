@@ -4,9 +4,9 @@
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Security;
-using b;
+using Native;
 
-namespace b
+namespace Native
 {
     [StructLayout(LayoutKind.Sequential, Size = 92)]
     public struct CIATfsData
