@@ -35,9 +35,9 @@ public class Module1Tests
         PendingChangesHandle handle;
         PendingChange[] changes = new PendingChange[1];
         Module1.AllocatePendingChangesHandle(&handle);
-        Assert.Null(Module1.GetPendingChanges2(&handle));
+        Assert.Null(Module1.GetPendingChanges(&handle));
         Module1.SetPendingChanges(&handle, changes);
-        Assert.Same(changes, Module1.GetPendingChanges2(&handle));
+        Assert.Same(changes, Module1.GetPendingChanges(&handle));
         Module1.FreePendingChangesHandle(&handle);
         Assert.Equal(0, *(int*)&handle);
     }

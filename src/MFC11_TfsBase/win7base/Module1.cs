@@ -705,7 +705,7 @@ partial class Module1
         {
             checkedCount = *(int*)((nint)dialog + 192);
             changesHandle = (PendingChangesHandle*)((nint)dialog + 312);
-            pendingChanges = GetPendingChanges2(changesHandle);
+            pendingChanges = GetPendingChanges(changesHandle);
             if (pendingChanges != null)
             {
                 selectedChanges = new PendingChange[checkedCount];
@@ -773,7 +773,7 @@ partial class Module1
     }
 
     [SecuritySafeCritical]
-    internal static unsafe PendingChange[] GetPendingChanges2(PendingChangesHandle* changesHandle)
+    internal static unsafe PendingChange[] GetPendingChanges(PendingChangesHandle* changesHandle)
     {
         nint pointer;
         System.Runtime.InteropServices.GCHandle handle;
