@@ -457,7 +457,7 @@ namespace TelnoRex
                 items = vcServer.GetItems(path, RecursionType.OneLevel).Items;
                 foreach (Item item in items)
                 {
-                    if ((object)item == (object)items[0])
+                    if (item == items[0])
                         continue;
 
                     if ((item.ItemType == ItemType.File) && (type == ItemType.Folder))

@@ -505,7 +505,7 @@ partial class Module1
 
     internal static unsafe void RegisterExitCallback()
     {
-        _atexit_m((delegate*<void>)(delegate*<void>)(&ExitObjectCallback));
+        _atexit_m(&ExitObjectCallback);
         return;
     }
 
@@ -516,7 +516,7 @@ partial class Module1
         int result;
         resourceId = (ushort)nIDResource;
         resourceHandle = AfxFindResourceHandle((char*)resourceId, (char*)2);
-        result = DeleteGdiObject((CGdiObject*)bitmap, (void*)LoadBitmapW(resourceHandle, (char*)resourceId));
+        result = DeleteGdiObject((CGdiObject*)bitmap, LoadBitmapW(resourceHandle, (char*)resourceId));
         return result;
     }
 
@@ -1296,7 +1296,7 @@ partial class Module1
         if (stateHandle != null)
         {
             pointer = new System.IntPtr(stateHandle);
-            return (ValueType)System.Runtime.InteropServices.GCHandle.FromIntPtr(pointer);
+            return System.Runtime.InteropServices.GCHandle.FromIntPtr(pointer);
         }
         return null;
     }
@@ -1429,8 +1429,8 @@ partial class Module1
             {
                 try
                 {
-                    listBegin = (delegate*<void>*)DecodePointer((void*)(*__ponexitbegin_e));
-                    listEnd = (delegate*<void>*)DecodePointer((void*)(*__ponexitend_e));
+                    listBegin = (delegate*<void>*)DecodePointer(*__ponexitbegin_e);
+                    listEnd = (delegate*<void>*)DecodePointer(*__ponexitend_e);
                     usedBytes = (int)((nint)listEnd - (nint)listBegin);
                     if (*__pexit_list_size - 1 < (uint)(usedBytes >> 2))
                     {
@@ -1445,7 +1445,7 @@ partial class Module1
                             {
                                 growBytes = 2048;
                             }
-                            newList = Marshal.ReAllocHGlobal(new IntPtr((void*)listBegin), new IntPtr((int)(currentBytes + growBytes)));
+                            newList = Marshal.ReAllocHGlobal(new IntPtr(listBegin), new IntPtr((int)(currentBytes + growBytes)));
                             listEnd = (delegate*<void>*)((nint)newList.ToPointer() + usedBytes);
                             listBegin = (delegate*<void>*)newList.ToPointer();
                             currentSize = *__pexit_list_size;
@@ -1461,7 +1461,7 @@ partial class Module1
                         }
                         catch (OutOfMemoryException)
                         {
-                            newList = Marshal.ReAllocHGlobal(new IntPtr((void*)listBegin), new IntPtr((int)(*__pexit_list_size * 4 + 16)));
+                            newList = Marshal.ReAllocHGlobal(new IntPtr(listBegin), new IntPtr((int)(*__pexit_list_size * 4 + 16)));
                             listEnd = (delegate*<void>*)((nint)newList.ToPointer() - (nint)listBegin + (nint)listEnd);
                             listBegin = (delegate*<void>*)newList.ToPointer();
                             *__pexit_list_size = *__pexit_list_size + 4;
@@ -1470,8 +1470,8 @@ partial class Module1
                     *listEnd = func;
                     listEnd = listEnd + 1;
                     registered = func;
-                    *__ponexitbegin_e = (delegate*<void>*)EncodePointer((void*)listBegin);
-                    *__ponexitend_e = (delegate*<void>*)EncodePointer((void*)listEnd);
+                    *__ponexitbegin_e = (delegate*<void>*)EncodePointer(listBegin);
+                    *__ponexitend_e = (delegate*<void>*)EncodePointer(listEnd);
                 }
                 catch (OutOfMemoryException)
                 {
@@ -1578,7 +1578,7 @@ partial class Module1
     internal static unsafe void RegisterRawExitCallback()
     {
         RawDllMain(null, 1, null);
-        _atexit_m((delegate*<void>)(&RawExitCallback));
+        _atexit_m(&RawExitCallback);
         return;
     }
 
