@@ -513,11 +513,9 @@ partial class Module1
     {
         ushort resourceId;
         HINSTANCE__* resourceHandle;
-        int result;
         resourceId = (ushort)nIDResource;
         resourceHandle = AfxFindResourceHandle((char*)resourceId, (char*)2);
-        result = DeleteGdiObject((CGdiObject*)bitmap, LoadBitmapW(resourceHandle, (char*)resourceId));
-        return result;
+        return DeleteGdiObject((CGdiObject*)bitmap, LoadBitmapW(resourceHandle, (char*)resourceId));
     }
 
     internal static unsafe void DoDataExchange(CWnd* window, CDataExchange* pDX)
@@ -544,24 +542,18 @@ partial class Module1
     internal static unsafe int CreateDialogFromTemplate(CDialog* dialog, uint nIDTemplate, CWnd* pParentWnd)
     {
         ushort templateId;
-        int result;
         templateId = (ushort)nIDTemplate;
-        result = CreateDialogFromTemplate(dialog, (char*)templateId, pParentWnd);
-        return result;
+        return CreateDialogFromTemplate(dialog, (char*)templateId, pParentWnd);
     }
 
     internal static unsafe _TREEITEM* InsertTreeItem(CTreeCtrl* tree, char* lpszItem, int nImage, int nSelectedImage, _TREEITEM* hParent, _TREEITEM* hInsertAfter)
     {
-        _TREEITEM* item;
-        item = InsertTreeItem(tree, 35, lpszItem, nImage, nSelectedImage, 0, 0, 0, hParent, hInsertAfter);
-        return item;
+        return InsertTreeItem(tree, 35, lpszItem, nImage, nSelectedImage, 0, 0, 0, hParent, hInsertAfter);
     }
 
     internal static unsafe CRuntimeClass* GetRuntimeClassInfo()
     {
-        CRuntimeClass* runtimeClass;
-        runtimeClass = GetRuntimeClass();
-        return runtimeClass;
+        return GetRuntimeClass();
     }
 
     internal static unsafe void ExchangeAddProjectControls(CAddPrjToTFSDlg* dialog, CDataExchange* pDX)
@@ -574,9 +566,7 @@ partial class Module1
 
     internal static unsafe AFX_MSGMAP* GetAddProjectMessageMap(CAddPrjToTFSDlg* dialog)
     {
-        AFX_MSGMAP* messageMap;
-        messageMap = GetAddProjectThisMessageMap();
-        return messageMap;
+        return GetAddProjectThisMessageMap();
     }
 
     internal static unsafe void OnTreeItemChanged(CAddPrjToTFSDlg* dialog, tagNMHDR* pNMHDR, int* pResult)
@@ -626,9 +616,7 @@ partial class Module1
 
     internal static unsafe CRuntimeClass* GetCheckinRuntimeClass()
     {
-        CRuntimeClass* runtimeClass;
-        runtimeClass = GetRuntimeClass();
-        return runtimeClass;
+        return GetRuntimeClass();
     }
 
     internal static unsafe void ExchangeCheckinControls(CCheckinDlg* dialog, CDataExchange* pDX)
@@ -644,9 +632,7 @@ partial class Module1
 
     internal static unsafe AFX_MSGMAP* GetCheckinMessageMap(CCheckinDlg* dialog)
     {
-        AFX_MSGMAP* messageMap;
-        messageMap = GetCheckinThisMessageMap();
-        return messageMap;
+        return GetCheckinThisMessageMap();
     }
 
     internal static unsafe void OnCheckinListChanged(CCheckinDlg* dialog, tagNMHDR* pNMHDR, int* pResult)
@@ -785,10 +771,8 @@ partial class Module1
     internal static unsafe CWinApp* AfxGetApp()
     {
         AFX_MODULE_STATE* moduleState;
-        CWinApp* application;
         moduleState = AfxGetModuleState();
-        application = (CWinApp*)(*(int*)((nint)moduleState + 4));
-        return application;
+        return (CWinApp*)(*(int*)((nint)moduleState + 4));
     }
 
     internal static unsafe int CopyStringSafe(char* pszDest, uint cchDest, uint* pcchNewDestLength, char* pszSrc, uint cchToCopy)
@@ -1049,10 +1033,7 @@ partial class Module1
     [SecuritySafeCritical]
     internal static unsafe System.Guid ConvertGuid(_GUID* guid)
     {
-        System.Guid result;
-
-        result = new System.Guid((uint)(*(int*)guid), *(ushort*)((nint)guid + 4), *(ushort*)((nint)guid + 6), *(byte*)((nint)guid + 8), *(byte*)((nint)guid + 9), *(byte*)((nint)guid + 10), *(byte*)((nint)guid + 11), *(byte*)((nint)guid + 12), *(byte*)((nint)guid + 13), *(byte*)((nint)guid + 14), *(byte*)((nint)guid + 15));
-        return result;
+        return new System.Guid((uint)(*(int*)guid), *(ushort*)((nint)guid + 4), *(ushort*)((nint)guid + 6), *(byte*)((nint)guid + 8), *(byte*)((nint)guid + 9), *(byte*)((nint)guid + 10), *(byte*)((nint)guid + 11), *(byte*)((nint)guid + 12), *(byte*)((nint)guid + 13), *(byte*)((nint)guid + 14), *(byte*)((nint)guid + 15));
     }
 
     [SecuritySafeCritical]
@@ -1527,9 +1508,7 @@ partial class Module1
     [DebuggerStepThrough]
     internal static System.ModuleHandle GetModuleHandleInfo()
     {
-        System.ModuleHandle moduleHandle;
-        moduleHandle = typeof(ThisModule).Module.ModuleHandle;
-        return moduleHandle;
+        return typeof(ThisModule).Module.ModuleHandle;
     }
 
     [DebuggerStepThrough]
