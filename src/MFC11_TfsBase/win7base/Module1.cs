@@ -1047,7 +1047,7 @@ partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static bool ShouldRunShutdown()
     {
-        if ((HasPerProcessInit() && !perProcessInitialized) || (HasNativeInit() && !nativeInitialized && (int)__native_startup_state == 0))
+        if ((HasPerProcessInit() && !perProcessInitialized) || (HasNativeInit() && !nativeInitialized && __native_startup_state == __enative_startup_state.__uninitialized))
         {
             return true;
         }
