@@ -12,7 +12,7 @@ namespace TelnoRex
     public class WindowWrapper : IWin32Window
     {
         private IntPtr _hwnd;
-        public unsafe WindowWrapper(IntPtr handle)
+        public WindowWrapper(IntPtr handle)
         {
             _hwnd = handle;
         }

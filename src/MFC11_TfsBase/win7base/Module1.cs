@@ -648,7 +648,7 @@ partial class Module1
             {
                 case 4096:
                 {
-                    *checkedCount = *checkedCount + -1;
+                    *checkedCount = *checkedCount - 1;
                 }
                 break;
                 case 8192:
